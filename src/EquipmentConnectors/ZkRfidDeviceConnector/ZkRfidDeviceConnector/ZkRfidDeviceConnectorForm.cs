@@ -947,7 +947,7 @@ namespace ZkRfidDeviceConnectorForm
             {
                 DayScheduleBlock day = new DayScheduleBlock();
 
-                return _zkRfidDevice.SetTZInfo(_machineNumber, 1, day.GetTZStringZK(weekTimeZone));
+                return _zkRfidDevice.SetTZInfo(_machineNumber, timeZoneNumber, day.GetTZStringZK(weekTimeZone));
             }
             catch
             {
