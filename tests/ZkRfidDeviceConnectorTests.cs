@@ -178,6 +178,10 @@ public class ZkRfidDeviceConnectorTests : IDisposable
         Assert.InRange(((DateTime)log.Rows[0][4] - DateTime.Now).TotalSeconds, -5, 5);
         Assert.Equal(2, _device.GetNewRecords().Rows.Count);
 
+        DateTime lastWeek = DateTime.Now.AddDays(-7);
+        Assert.Empty(_device.GetGeneralLogData(true, lastWeek, lastWeek.AddDays(1)).Rows);
+        Assert.True(_device.ClearLog(true, lastWeek, lastWeek.AddDays(1)));
+        Assert.Equal(2, _device.GetGeneralLogData(true, lastWeek, DateTime.Now.AddMinutes(1)).Rows.Count);
         Assert.True(_device.ClearLog(false, DateTime.Now, DateTime.Now));
         Assert.Empty(_device.GetGeneralLogData(false, DateTime.Now, DateTime.Now).Rows);
     }

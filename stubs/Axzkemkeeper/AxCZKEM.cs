@@ -224,6 +224,7 @@ namespace Axzkemkeeper
         public bool RefreshData(int machineNumber) => Send("RefreshData");
         public bool ClearAdministrators(int machineNumber) => Send("ClearAdministrators");
         public bool ClearGLog(int machineNumber) => Send("ClearGLog");
+        public bool DeleteAttlogBetweenTheDate(int machineNumber, string startTime, string endTime) => Send("DeleteAttlogBetweenTheDate", startTime, endTime);
         public bool ClearKeeperData(int machineNumber) => Send("ClearKeeperData");
         public bool CancelOperation() => Send("CancelOperation");
         public bool StartIdentify() => Send("StartIdentify");

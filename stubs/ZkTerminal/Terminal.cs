@@ -221,6 +221,14 @@ namespace ZkTerminal
                 case "ClearGLog":
                     Log.Clear();
                     return Reply(true);
+                case "DeleteAttlogBetweenTheDate":
+                    Log.RemoveAll(r =>
+                    {
+                        int[] v = r.Split(',').Select(int.Parse).ToArray();
+                        DateTime time = new DateTime(v[3], v[4], v[5], v[6], v[7], v[8]);
+                        return time >= DateTime.Parse(a[1]) && time <= DateTime.Parse(a[2]);
+                    });
+                    return Reply(true);
                 case "ClearKeeperData":
                     Users.Clear();
                     Log.Clear();

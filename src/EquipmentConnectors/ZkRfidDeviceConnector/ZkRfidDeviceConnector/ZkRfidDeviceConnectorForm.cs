@@ -6,6 +6,7 @@ using Axzkemkeeper;
 using AccessUtils;
 using System.Data;
 using System.Collections;
+using System.Globalization;
 
 namespace ZkRfidDeviceConnectorForm
 {
@@ -272,6 +273,8 @@ namespace ZkRfidDeviceConnectorForm
         {
             try
             {
+                if (byPeriod)
+                    return _zkRfidDevice.DeleteAttlogBetweenTheDate(_machineNumber, startDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture), endDate.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
                 return _zkRfidDevice.ClearGLog(_machineNumber);
             }
             catch
@@ -489,7 +492,7 @@ namespace ZkRfidDeviceConnectorForm
                 {
                     _zkRfidDevice.GetLastError(ref lastError);
 
-                    while (lastError != 0)
+                    while (lastError == 1)
                     {
                         int idwEnrollNumber = -1;
                         string dwName = string.Empty;
@@ -685,7 +688,7 @@ namespace ZkRfidDeviceConnectorForm
                 {
                     _zkRfidDevice.GetLastError(ref lastError);
 
-                    while (lastError != 0)
+                    while (lastError == 1)
                     {
                         int idwEnrollNumber = -1;
                         int idwEMachineNumber = -1;
@@ -710,7 +713,8 @@ namespace ZkRfidDeviceConnectorForm
                             catch(Exception)
                             {}
 
-                            dtGeneralLog.Rows.Add(idwEnrollNumber.ToString(), idwEMachineNumber, idwVerifyMode, idwInOutMode, dateCommit, "-1", -1);
+                            if (!byPeriod || (dateCommit >= startDate && dateCommit <= endDate))
+                                dtGeneralLog.Rows.Add(idwEnrollNumber.ToString(), idwEMachineNumber, idwVerifyMode, idwInOutMode, dateCommit, "-1", -1);
                         }
 
                         _zkRfidDevice.GetLastError(ref lastError);
