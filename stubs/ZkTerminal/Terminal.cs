@@ -222,11 +222,12 @@ namespace ZkTerminal
                     Log.Clear();
                     return Reply(true);
                 case "DeleteAttlogBetweenTheDate":
+                    DateTime startTime = DateTime.Parse(a[1]), endTime = DateTime.Parse(a[2]);
                     Log.RemoveAll(r =>
                     {
                         int[] v = r.Split(',').Select(int.Parse).ToArray();
                         DateTime time = new DateTime(v[3], v[4], v[5], v[6], v[7], v[8]);
-                        return time >= DateTime.Parse(a[1]) && time <= DateTime.Parse(a[2]);
+                        return time >= startTime && time <= endTime;
                     });
                     return Reply(true);
                 case "ClearKeeperData":
