@@ -16,7 +16,7 @@ namespace ZkRfidDeviceConnectorForm
         // Objetos
         //
         private AxCZKEM _zkRfidDevice;
-        private ZkRfidDeviceConnectorFormObj _zKRfidDeviceForm;
+        private ZkRfidDeviceConnectorFormObj _zkRfidDeviceForm;
         private bool _isReleasingMoviments;
 
         /// <summary>
@@ -31,8 +31,8 @@ namespace ZkRfidDeviceConnectorForm
         public ZkRfidDeviceConnectorForm(string idDevice, string name, string location, int password, string ip, int port, bool enable, int machineNumber, bool timeDevice, bool accessDevice, bool isAdms, string serialNumber, bool deleteMovimentsAfterImport, bool isIntegrated, bool needCardConversion, bool needSentTwoCards, int numberToAddTwoCards)
             : base(idDevice, name, location, password, ip, port, enable, machineNumber, timeDevice, accessDevice, isAdms, serialNumber, deleteMovimentsAfterImport, isIntegrated, needCardConversion, needSentTwoCards, numberToAddTwoCards)
         {
-            _zKRfidDeviceForm = new ZkRfidDeviceConnectorFormObj(this);
-            _zkRfidDevice = _zKRfidDeviceForm.ZkRfidBioDevice;
+            _zkRfidDeviceForm = new ZkRfidDeviceConnectorFormObj(this);
+            _zkRfidDevice = _zkRfidDeviceForm.ZkRfidBioDevice;
             _isReleasingMoviments = false;
 
             _deviceType = DevicesType.ZkRfid;
@@ -61,7 +61,7 @@ namespace ZkRfidDeviceConnectorForm
         public void CtrlBioComm_OnConnected(System.Object sender, System.EventArgs e)
         {
             _connected = true;
-            _zKRfidDeviceForm.EnableTimer();
+            _zkRfidDeviceForm.EnableTimer();
             ConnectedDevice(sender, _idDevice);
         }
 
@@ -72,7 +72,7 @@ namespace ZkRfidDeviceConnectorForm
         public void CtrlBioComm_OnDisConnected(System.Object sender, System.EventArgs e)
         {
             _connected = false;
-            _zKRfidDeviceForm.DisableTimer();
+            _zkRfidDeviceForm.DisableTimer();
             DisconnectedDevice(sender, _idDevice);
         }
 
@@ -174,8 +174,8 @@ namespace ZkRfidDeviceConnectorForm
                 if (result)
                 {
                     ReleaseMovimentsOnBuffer(); 
-                    _zKRfidDeviceForm.SetTimerInterval(_timerBufferInterval);
-                    _zKRfidDeviceForm.EnableTimer();
+                    _zkRfidDeviceForm.SetTimerInterval(_timerBufferInterval);
+                    _zkRfidDeviceForm.EnableTimer();
 
                     _connected = true;
                 }
@@ -451,12 +451,12 @@ namespace ZkRfidDeviceConnectorForm
                     dtFinger.Columns.Add("tmpLength", typeof(int));
 
                     string tmpStr = string.Empty;
-                    int lengthTimp = -1;
+                    int tmpLength = -1;
                     for (int index = 0; index < 9; index++)
                     {
-                        if (_zkRfidDevice.GetUserTmpStr(_machineNumber, dwEnrollNumber, index, ref tmpStr, ref lengthTimp))
+                        if (_zkRfidDevice.GetUserTmpStr(_machineNumber, dwEnrollNumber, index, ref tmpStr, ref tmpLength))
                         {
-                            dtFinger.Rows.Add(index, tmpStr, lengthTimp);
+                            dtFinger.Rows.Add(index, tmpStr, tmpLength);
                         }
                     }
 
@@ -843,14 +843,14 @@ namespace ZkRfidDeviceConnectorForm
 
         public override bool StartRealTimeReads()
         {
-            _zKRfidDeviceForm.EnableTimer();
+            _zkRfidDeviceForm.EnableTimer();
 
             return true;
         }
 
         public override bool StopRealTimeReads()
         {
-            _zKRfidDeviceForm.DisableTimer();
+            _zkRfidDeviceForm.DisableTimer();
 
             return true;
         }
